@@ -1,0 +1,4 @@
+public class Globals
+{
+	public const int MAX_PLAYER = 30;
+}

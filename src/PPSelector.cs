@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.PostProcessing;
+
+public class PPSelector : MonoBehaviour
+{
+	public PostProcessingProfile MobileProfile;
+
+	public PostProcessingProfile DesktopProfile;
+
+	/// <summary>
+	/// The profile is chosen once, and a PostProcessingBehaviour must sit on this object.
+	/// </summary>
+	private void Awake()
+	{
+		PostProcessingBehaviour component = GetComponent<PostProcessingBehaviour>();
+		component.profile = (Application.isMobilePlatform ? MobileProfile : DesktopProfile);
+	}
+}
