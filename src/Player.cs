@@ -108,7 +108,7 @@ public class Player : MonoBehaviour
         }
 
         // Frozen, inactive or end-cut players stop moving and skip input.
-        if (PowerUp.IsFrozen || PlayerInfo.State == PlayerInfo.PlayerStateCode.None || PlayerInfo.State == PlayerInfo.PlayerStateCode.EndCut)
+        if (PowerUp.IsFrozen || PlayerInfo.State == PlayerInfo.PlayerStateCode.Dead || PlayerInfo.State == PlayerInfo.PlayerStateCode.EndCut)
         {
             Rigidbody.velocity = Vector3.zero;
             return;
