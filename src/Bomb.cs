@@ -35,6 +35,7 @@ public class Bomb : MonoBehaviour
         Renderer = GetComponentsInChildren<SkinnedMeshRenderer>();
         AudioBall = GetComponent<AudioSource>();
         Ball = GetComponent<Ball>();
+        RopeRoot = GetComponentInChildren<RopeRoot>();
     }
 
     private void Start()

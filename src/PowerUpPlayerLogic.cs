@@ -75,13 +75,6 @@ public class PowerUpPlayerLogic : MonoBehaviour
             return;
         }
 
-        // An out player drops the gun, so a held ball isn't carried off with it.
-        if (Player.PlayerInfo.State != PlayerInfo.PlayerStateCode.Play)
-        {
-            SendDisposeGun();
-            return;
-        }
-
         if (GravBall != null)
         {
             GravBall.Touch();

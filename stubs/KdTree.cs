@@ -94,7 +94,7 @@ public class KdTree<T> : IEnumerable<T> where T : Component
 
     public IEnumerator<T> GetEnumerator()
     {
-        return Items.GetEnumerator();
+        return Items.FindAll(i => i != null).GetEnumerator();
     }
 
     IEnumerator IEnumerable.GetEnumerator()
