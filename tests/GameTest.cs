@@ -46,16 +46,11 @@ public abstract class GameTest : IDisposable
     protected static T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     // Single player from the menu, through the explain panel, until the round runs. Football and
-    // bomb are bought first, through the purchase panel, with the store set to paid by the test.
+    // bomb are bought on the way, through the purchase panel, with the store set to paid by the test.
     protected static GameManager StartSinglePlayer(string mode = "btnClassic", int coin = 0)
     {
-        Run("click btnSinglePlayer", "click " + mode);
-        if (MenuManager.CurrentPanel == MenuManager.MenuPanel.IAP)
-        {
-            UnityEngine.Purchasing.StoreStandIn.Paid = true;
-            Run("wait 5.5");
-        }
-        Run("click coin" + coin, "click btnExplainOk", "wait 0.2");
+        if (mode != "btnClassic") UnityEngine.Purchasing.StoreStandIn.Paid = true;
+        Run("click btnSinglePlayer", "click " + mode, "click coin" + coin, "click btnExplainOk", "wait 0.2");
         return Get<GameManager>();
     }
 
