@@ -81,6 +81,9 @@ class AgainstHumanStrategy : DefensiveStrategy
 
             // Rotate only Y
             player.transform.rotation = Quaternion.AngleAxis(Vector3.SignedAngle(Vector3.forward, meanPoint - player.transform.position, Vector3.up), Vector3.up);
+            // The look input carries the aim to the kick, which Player applies from it.
+            player.Input.LookX = meanPoint.x - player.transform.position.x;
+            player.Input.LookZ = meanPoint.z - player.transform.position.z;
 
             // A kick ends the snipe: the countdown restarts and a new ball is chosen next time.
             CurrentSniperTime = Random.Range(0, SniperTime);

@@ -51,6 +51,9 @@ class SniperStrategy : DefensiveStrategy
 
             // Rotate only Y
             player.transform.rotation = Quaternion.AngleAxis(Vector3.SignedAngle(Vector3.forward, goal - player.transform.position, Vector3.up), Vector3.up);
+            // The look input carries the aim to the kick, which Player applies from it.
+            player.Input.LookX = goal.x - player.transform.position.x;
+            player.Input.LookZ = goal.z - player.transform.position.z;
 
             CurrentSniperTime = Random.Range(2f, SniperTime);
             SniperBall = null;
