@@ -119,6 +119,8 @@ public class GameManager : MonoBehaviourPunCallbacks {
                 Balls[i].TransferOwnerShip(PhotonNetwork.LocalPlayer);
                 PhotonNetwork.Destroy(Balls[i].gameObject);
             }
+            // The destroy takes effect at the end of the frame; the next level counts its balls now.
+            Balls.Clear();
         }
     }
 

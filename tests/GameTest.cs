@@ -45,6 +45,14 @@ public abstract class GameTest : IDisposable
 
     protected static T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
+    // Buys the full version from the start panel, through the purchase panel, with the store set to
+    // paid by the test; back at the start panel.
+    protected static void BuyFullVersion()
+    {
+        UnityEngine.Purchasing.StoreStandIn.Paid = true;
+        Run("click btnMultiPlayer", "click btnExit");
+    }
+
     // Single player from the menu, through the explain panel, until the round runs. Football and
     // bomb are bought on the way, through the purchase panel, with the store set to paid by the test.
     protected static GameManager StartSinglePlayer(string mode = "btnClassic", int coin = 0)

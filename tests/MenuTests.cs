@@ -40,7 +40,7 @@ public class MenuTests : GameTest
 
     static void ToMultiplayer(string mode)
     {
-        MenuManager.Demo = false;
+        BuyFullVersion();
         Run("click btnMultiPlayer", "click " + mode, "click btnStart", "click btnExplainOk");
     }
 
@@ -61,8 +61,9 @@ public class MenuTests : GameTest
         Assert.Equal("Back", Label("lblExit"));
         Run("click btnExit", "click btnSettings");
         Assert.Equal(P.SETTINGS, MenuManager.CurrentPanel);
-        MenuManager.Demo = false;
-        Run("click btnExit", "click btnMultiPlayer", "click btnBomb");
+        Run("click btnExit");
+        BuyFullVersion();
+        Run("click btnMultiPlayer", "click btnBomb");
         Assert.Equal(P.MULTI_PLAYER, MenuManager.CurrentPanel);
         Assert.False(MenuManager.Game_SinglePlayer);
         Run("click btnExit", "click btnExit");
@@ -84,7 +85,7 @@ public class MenuTests : GameTest
     [InlineData(P.MESSAGE, P.SETTINGS)]
     public void BackLeadsWhereTheMenusTableSays(P from, P to)
     {
-        MenuManager.Demo = false;
+        BuyFullVersion();
         if (from == P.MESSAGE)
         {
             Menu.Navigate(P.SETTINGS);
@@ -215,7 +216,7 @@ public class MenuTests : GameTest
     [InlineData("btnBomb", "Bomb", "Bomb", 7)]
     public void EachModeShowsItsImageNameAndOwnLevel(string button, string sprite, string name, int level)
     {
-        MenuManager.Demo = false;
+        BuyFullVersion();
         var save = SaveGame.Instance;
         (save.BallDiffiulty, save.FootballDiffiulty, save.BombDiffiulty) = (1, 4, 7);
         Run("click btnSinglePlayer", "click " + button);
