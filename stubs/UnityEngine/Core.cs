@@ -23,8 +23,6 @@ namespace UnityEngine
         }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => _id;
-
         static bool IsNull(Object o) => (object)o == null || o._destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -207,7 +205,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
     }
 
     public class YieldInstruction { }
