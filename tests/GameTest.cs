@@ -43,6 +43,16 @@ public abstract class GameTest : IDisposable
 
     protected static GameObject Find(string name) => Program.Find(name);
 
+    // What the game prints while the action runs.
+    protected static string Printed(Action action)
+    {
+        var old = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { action(); } finally { Console.SetOut(old); }
+        return output.ToString();
+    }
+
     protected static T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     // Buys the full version from the start panel, through the purchase panel, with the store set to

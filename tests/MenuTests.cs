@@ -29,15 +29,6 @@ public class MenuTests : GameTest
         EngineHost.RunFrame(1f / 60f);
     }
 
-    static string Printed(Action action)
-    {
-        var old = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try { action(); } finally { Console.SetOut(old); }
-        return output.ToString();
-    }
-
     static void ToMultiplayer(string mode)
     {
         BuyFullVersion();

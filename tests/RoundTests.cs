@@ -18,15 +18,6 @@ public class RoundTests : GameTest
         return Get<GameManager>();
     }
 
-    static string Printed(Action action)
-    {
-        var old = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try { action(); } finally { Console.SetOut(old); }
-        return output.ToString();
-    }
-
     static Goal[] BotGoals(GameManager m) => m.Goals.Where(g => g.Player.PlayerInfo.Bot && g.Player.PlayerInfo.State == State.Play).ToArray();
 
     static void Score(Goal goal) => EngineHost.Trigger(goal.GoalTrigger.gameObject, Find("Ball(Clone)"), true);
