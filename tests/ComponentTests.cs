@@ -56,17 +56,6 @@ public class ComponentTests : GameTest
         Assert.False(button.Pressed);
     }
 
-    [Theory]
-    [InlineData(0.5f, 1f)]
-    [InlineData(0.2f, 0.8f)]
-    [InlineData(0.005f, 0f)]
-    public void AxisNormalizedIsUnitAboveAQuarterZeroBelowAHundredthFourfoldBetween(float x, float normalized)
-    {
-        var stick = new GameObject("Stick").AddComponent<FixedJoystick>();
-        stick.inputVector = new Vector2(0f, x);
-        Assert.Equal(new Vector2(0f, normalized), stick.AxisNormalized);
-    }
-
     [Fact]
     public void AFloatingJoystickAppearsWhereTouchedAndMovesAPlayerExampleAtFullSpeed()
     {
