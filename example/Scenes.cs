@@ -92,7 +92,7 @@ public static class Scenes
         orbit.Target = Make("CameraTarget");
 
         Make("NetworkConnectionManager").AddComponent<NetworkConnectionManager>();
-        var purchaser = Make("Purchaser").AddComponent<Purchaser>();
+        Make("Purchaser").AddComponent<Purchaser>();
         Make("SteamLauncher").AddComponent<SteamLauncher>();
 
         var menuObject = Make("MenuManager");
@@ -189,10 +189,10 @@ public static class Scenes
         explain.DefaultButton = explain.ExitUp = MakeButton("btnExplainOk", explain.transform, explain.OnButtonOk, "ok");
         elements.ExplainPanel = explain;
 
-        var iap = Panel<UIIAP>("IAPPanel", ui);
+        // Shown at load, as the scene holds it, so that it finds the purchaser for Restore purchases.
+        var iap = Panel<UIIAP>("IAPPanel", ui, true);
         Label("lblIAP", iap.transform, "buy_full_version");
         iap.DefaultButton = iap.ExitUp = exit;
-        iap.Purchaser = purchaser;
         elements.IAPPanel = iap;
 
         menu.UIElements = elements;
