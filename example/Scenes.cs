@@ -64,15 +64,13 @@ public static class Scenes
         return renderer;
     }
 
-    static AnimationCurve Curve(params float[] timeValues)
+    // A piecewise linear curve through (time, value) pairs.
+    static AnimationCurve Curve(params float[] t)
     {
-        var curve = new AnimationCurve();
-        for (int i = 0; i + 1 < timeValues.Length; i += 2)
-        {
-            float slope = i + 3 < timeValues.Length ? (timeValues[i + 3] - timeValues[i + 1]) / (timeValues[i + 2] - timeValues[i]) : 0f;
-            curve.AddKey(new Keyframe(timeValues[i], timeValues[i + 1], i == 0 ? slope : curve.keys[curve.keys.Length - 1].outTangent, slope));
-        }
-        return curve;
+        var keys = new Keyframe[t.Length / 2];
+        float Slope(int i) => i < 0 || i + 1 >= keys.Length ? 0f : (t[2 * i + 3] - t[2 * i + 1]) / (t[2 * i + 2] - t[2 * i]);
+        for (int i = 0; i < keys.Length; i++) keys[i] = new Keyframe(t[2 * i], t[2 * i + 1], Slope(i - 1), Slope(i));
+        return new AnimationCurve(keys);
     }
 
     static GameObject Prefab(GameObject go)
