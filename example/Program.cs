@@ -31,23 +31,25 @@ public static class Program
         var words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string Word(int i) => words.Length > i ? words[i] : throw new ArgumentException("usage: see the README");
         float Number(int i) => float.Parse(Word(i), CultureInfo.InvariantCulture);
+        // A name of one or more words: from the second word on, leaving the last `values` words.
+        string Name(int values = 0) => words.Length > 1 + values ? string.Join(" ", words[1..^values]) : Word(words.Length);
         switch (words[0])
         {
             case "show": return Show();
-            case "inspect": return Inspect(Find(Word(1)));
+            case "inspect": return Inspect(Find(Name()));
             case "wait":
                 EngineHost.Run(Number(1));
                 return "";
             case "click":
-                var button = Find(Word(1)).GetComponent<Button>();
-                if (button == null || !button.interactable) throw new ArgumentException(Word(1) + " is not a button that can be clicked");
+                var button = Find(Name()).GetComponent<Button>();
+                if (button == null || !button.interactable) throw new ArgumentException(Name() + " is not a button that can be clicked");
                 button.onClick.Invoke();
                 break;
             case "set": Set(Find(Word(1)), string.Join(" ", words.Skip(2))); break;
             case "key": Input.Press(Word(1)); break;
             case "hold": Input.Hold(Word(1)); break;
             case "release": Input.Release(Word(1)); break;
-            case "axis": Input.SetAxis(Word(1), Number(2)); break;
+            case "axis": Input.SetAxis(Name(1), Number(words.Length - 1)); break;
             case "scroll": Input.SetScroll(Number(1)); break;
             case "pointer": Pointer(Word(1), Find(Word(2)), new Vector2(Number(3), Number(4))); break;
             case "enter": EngineHost.Trigger(Find(Word(1)), Find(Word(2)), true); break;

@@ -127,15 +127,17 @@ public class GUIManager : MonoBehaviour {
                 CircleText.color = Color.white;
     }
 
+    private Coroutine _shortText;
+
     public void ShowShortText(string text) {
-        StartCoroutine(CoShowShortText(text));
+        // A newer text ends the older one's wait, so that its hide can't cut the newer one short.
+        if (_shortText != null) StopCoroutine(_shortText);
+        _shortText = StartCoroutine(CoShowShortText(text));
     }
 
     protected IEnumerator CoShowShortText(string text) {
         GoalText.gameObject.SetActive(true);
         GoalText.text = text;
-        // Overlapping calls share one text object, so an earlier coroutine can hide a newer
-        // message.
         yield return new WaitForSeconds(3);
         GoalText.gameObject.SetActive(false);
     }

@@ -213,12 +213,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
     /// </summary>
     public void DisposeGun()
     {
-        if (GravBall != null)
-        {
-            GravBall.Rigidbody.useGravity = true;
-            GravBall.GrabbedBy = null;
-        }
-        GravBall = null;
+        LetGo();
         HasGun = false;
         TimeLeft[(int)PowerUp.Type.GravityGun] = 0;
         TimeLeft[(int)PowerUp.Type.FrostGun] = 0;
@@ -229,6 +224,24 @@ public class PowerUpPlayerLogic : MonoBehaviour
             GUIManager.PowerUpGravityGun.gameObject.SetActive(false);
             GUIManager.PowerUpFrostGun.gameObject.SetActive(false);
         }
+    }
+
+    /// <summary>
+    /// A holder switched off (out of the round) lets its ball go.
+    /// </summary>
+    private void OnDisable()
+    {
+        LetGo();
+    }
+
+    protected void LetGo()
+    {
+        if (GravBall != null)
+        {
+            GravBall.Rigidbody.useGravity = true;
+            GravBall.GrabbedBy = null;
+        }
+        GravBall = null;
     }
 
     /// <summary>

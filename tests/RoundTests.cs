@@ -179,6 +179,36 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void TheNextRoundsGoalTextShowsItsFullThreeSecondsAfterWinner()
+    {
+        SaveGame.Instance.BallDiffiulty = 3;
+        var m = StartSinglePlayer("btnClassic", 3);
+        foreach (var g in BotGoals(m)) Score(g);
+        Run("wait 7.1");
+        Assert.Contains("lblGoal: \"Win 1 game in a row\"", Run("show"));
+        Run("wait 2.8");
+        Assert.Contains("lblGoal: \"Win 1 game in a row\"", Run("show"));
+        Run("wait 0.3");
+        Assert.DoesNotContain("lblGoal", Run("show"));
+    }
+
+    [Fact]
+    public void AKnockedOutHolderLetsItsBallGoOnceItsObjectIsOff()
+    {
+        var m = StartOnline();
+        var me = m.GameInfo.LocalPlayer.Player;
+        me.PowerUp.ActivatePowerUp(PowerUp.Type.GravityGun);
+        m.Balls[0].transform.position = me.transform.position + me.transform.forward * 8f;
+        Run("hold Fire2", "wait 0.05", "release Fire2", "wait 0.05");
+        var ball = me.PowerUp.GravBall;
+        Assert.False(ball.Rigidbody.useGravity);
+        Run("enter GoalTrigger#5 Ball(Clone)", "wait 3.1");
+        Assert.False(me.gameObject.activeSelf);
+        Assert.True(ball.Rigidbody.useGravity);
+        Assert.Null(ball.GrabbedBy);
+    }
+
+    [Fact]
     public void TheWaveTimerCountsDownAndAtZeroRetiresTheDeadAndRebuildsTheLevel()
     {
         var m = StartSinglePlayer();
@@ -234,47 +264,40 @@ public class RoundTests : GameTest
     }
 
     [Fact]
-    public void PlayerBallAndRoundStateStreamsReadBackAsWritten()
+    public void AClientJoiningARemoteHostedRoomLoadsTheGameAndPlaysTheHostsStreamedRound()
     {
-        var m = StartSinglePlayer();
-        var info = new PhotonMessageInfo(null, PhotonNetwork.Time);
-        void Stream(IPunObservable from, IPunObservable to)
-        {
-            var written = new PhotonStream(true);
-            from.OnPhotonSerializeView(written, info);
-            to.OnPhotonSerializeView(new PhotonStream(false, written.ToArray()), info);
-        }
+        var room = PhotonServer.HostRoom(new ExitGames.Client.Photon.Hashtable { { "gm", 0 } }, 12, "Main");
+        UnityEngine.Purchasing.StoreStandIn.Paid = true;
+        Run("click btnMultiPlayer", "click btnClassic", "click btnStart", "click btnExplainOk", "wait 0.1");
+        Assert.Equal("scene Main", Run("show").Split('\n')[0]);
 
-        var me = m.GameInfo.LocalPlayer;
-        var bot = m.GameInfo.Players[1];
-        me.Wins = 3;
-        me.InputShoot = true;
-        me.Player.transform.position = new Vector3(1f, 1f, 2f);
-        me.Player.Input.LookX = 0.5f;
-        me.Player.Input.LookZ = -0.5f;
-        Stream(me, bot);
-        var at = me.Player.transform.position;
-        Assert.Equal((me.Name, false, 3, at.x, at.z, 0.5f, -0.5f, true), (bot.Name, bot.Bot, bot.Wins, bot.PositionX, bot.PositionZ, bot.LookX, bot.LookZ, bot.InputShoot));
+        var host = room.Players[room.MasterClientId];
+        GameObject Spawn(Photon.Realtime.Player owner, string prefab) => PhotonServer.InstantiateAs(owner, prefab, Vector3.zero, Quaternion.identity);
+        var game = Spawn(null, "GameInfo").GetComponent<GameInfo>();
+        var hosting = Spawn(host, "PlayerInfo").GetComponent<PlayerInfo>();
+        var bot = Spawn(null, "PlayerInfo").GetComponent<PlayerInfo>();
+        var ball = Spawn(null, "Ball").GetComponent<Ball>();
+        var states = new ExitGames.Client.Photon.Hashtable();
+        foreach (var p in game.Players) states[p.photonView.ViewID] = State.Play;
+        PhotonServer.RPC(game.photonView.ViewID, "RpcRestartRound", states);
+        PhotonServer.Send(host, game.photonView.ViewID, GameInfo.ServerState.STARTED);
+        PhotonServer.Send(host, hosting.photonView.ViewID, true, "Host", false, 2, 3f, 4f, 0f, 1f, false);
+        PhotonServer.Send(host, bot.photonView.ViewID, true, "Cosmo1", true, 0, -3f, 4f, 0f, 1f, false);
+        PhotonServer.Send(host, ball.photonView.ViewID, 1f, 2f, 3f, 0f, 0f, 0f, 0f, 0f, 0f, false);
+        Run("wait 1", "key Escape");
 
-        Ball a = m.Balls[0], b = m.Balls[1];
-        a.Rigidbody.position = new Vector3(1f, 2f, 3f);
-        a.Rigidbody.velocity = new Vector3(0f, 0f, 4f);
-        a.Rigidbody.angularVelocity = new Vector3(5f, 6f, 7f);
-        b.Rigidbody.position = new Vector3(1f, 2f, 0f);
-        Stream(a, b);
-        Assert.Equal((new Vector3(1f, 2f, 3f), new Vector3(0f, 0f, 4f), new Vector3(5f, 6f, 7f), false),
-            (b.NetData.TargetPosition, b.Rigidbody.velocity, b.Rigidbody.angularVelocity, b.Grabbed));
-
-        m.GameInfo.State = GameInfo.ServerState.STARTED;
-        var round = new PhotonStream(true);
-        m.GameInfo.OnPhotonSerializeView(round, info);
-        m.GameInfo.State = GameInfo.ServerState.WAIT;
-        m.GameInfo.OnPhotonSerializeView(new PhotonStream(false, round.ToArray()), info);
-        Assert.Equal(GameInfo.ServerState.STARTED, m.GameInfo.State);
+        var m = Get<GameManager>();
+        Assert.Equal(3, m.Goals.Count);
+        Assert.Equal(GameInfo.ServerState.STARTED, game.State);
+        Assert.Contains("lblTimer: \"2:59\"", Run("show"));
+        Assert.Equal(new[] { "Host", "Cosmo1" }, Get<GUIManager>().TabPanel.Lines.Select(l => l.Player.text).Intersect(new[] { "Host", "Cosmo1" }));
+        Assert.Equal(3f, hosting.Player.transform.position.x, 3);
+        Assert.Equal(4f, hosting.Player.transform.position.z, 3);
+        Assert.Equal(new Vector3(1f, 2f, 3f), ball.NetData.TargetPosition);
     }
 
     [Fact]
-    public void ARemotePlayerIsFollowedToItsPositionAndGetsTheBallClosestToIt()
+    public void ARemotePlayerIsFollowedToItsStreamedPositionAndGetsTheBallClosestToIt()
     {
         Photon.Realtime.Player actor = null;
         PlayerInfo remote = null;
@@ -286,12 +309,17 @@ public class RoundTests : GameTest
         Assert.Equal(State.Play, remote.State);
         var ball = m.Balls[0];
         ball.transform.position = new Vector3(4f, 0.5f, 4f);
-        remote.PositionX = remote.PositionZ = 4f;
+        PhotonServer.Send(actor, remote.photonView.ViewID, true, "Remote", false, 0, 4f, 4f, 0f, 1f, false);
         Run("wait 1.5");
         var at = remote.Player.transform.position;
         Assert.Equal(4f, at.x, 3);
         Assert.Equal(4f, at.z, 3);
         Assert.Equal(actor, ball.photonView.Owner);
+        Assert.Contains("Remote", Get<GUIManager>().TabPanel.Lines.Select(l => l.Player.text));
+
+        var me = m.GameInfo.LocalPlayer;
+        var mine = me.Player.transform.position;
+        Assert.Equal(new object[] { true, me.Name, false, 0, mine.x, mine.z }, PhotonServer.Sent(me.photonView.ViewID).Take(6));
     }
 
     static (GameManager, FlyController) Spectate()
@@ -328,6 +356,17 @@ public class RoundTests : GameTest
         Run("key Fire1");
         Assert.NotEqual(before, fly.WatchingPlayerId);
         Assert.Equal(State.Play, m.Players[fly.WatchingPlayerId].PlayerInfo.State);
+    }
+
+    [Fact]
+    public void NamesOfSeveralWordsReachTheMouseAxisAndTheMainCamera()
+    {
+        var (_, fly) = Spectate();
+        Cursor.lockState = CursorLockMode.Locked;
+        float before = fly.RotateAngle.x;
+        Run("axis Mouse X 0.5");
+        Assert.Equal(before + 0.5f, fly.RotateAngle.x, 3);
+        Assert.Contains("PPSelector", Run("inspect Main Camera"));
     }
 
     [Fact]

@@ -16,4 +16,14 @@ public class StartTests : GameTest
         Run("enter GoalTrigger#30 Ball(Clone)", "wait 4");
         Assert.StartsWith("panel SINGLE_PLAYER_COINS", Run("show"));
     }
+
+    [Fact]
+    public void ASecondGameAfterALossStartsLikeTheFirst()
+    {
+        StartSinglePlayer();
+        Run("enter GoalTrigger#30 Ball(Clone)", "wait 4");
+        Run("click coin0", "click btnExplainOk", "wait 0.2");
+        Assert.Equal(30, Get<GameManager>().Players.Count);
+        Assert.Contains("lblCounter: \"30\"", Run("show"));
+    }
 }

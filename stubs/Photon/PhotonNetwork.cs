@@ -116,8 +116,10 @@ namespace Photon.Pun
             PhotonServer.Raise(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
         }
 
+        // With AutomaticallySyncScene, the master's level becomes the room's, for the clients that join.
         public static void LoadLevel(string levelName)
         {
+            if (AutomaticallySyncScene && InRoom && IsMasterClient) CurrentRoom.Scene = levelName;
             UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
         }
 

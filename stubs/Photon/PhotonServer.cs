@@ -16,6 +16,9 @@ namespace Photon.Pun
         internal static readonly Dictionary<int, PhotonView> Views = new Dictionary<int, PhotonView>();
         private static readonly Dictionary<int, int> viewCounters = new Dictionary<int, int>();
         private static readonly List<Action> nextFrame = new List<Action>();
+        private static readonly Dictionary<int, (Player sender, double time, object[] values)> received = new Dictionary<int, (Player, double, object[])>();
+        private static readonly Dictionary<int, object[]> sent = new Dictionary<int, object[]>();
+        private static float nextSend;
 
         internal static Player LocalPlayer = new Player(-1);
         internal static Room CurrentRoom;
@@ -23,10 +26,17 @@ namespace Photon.Pun
         internal static bool Connected;
         internal static ClientState State = ClientState.PeerCreated;
 
-        // A room opened by a remote player (actor 1), its master, for JoinRandomRoom to find.
-        public static Room HostRoom(Hashtable customProperties, byte maxPlayers)
+        static PhotonServer()
         {
-            var room = new Room { Name = Guid.NewGuid().ToString(), MaxPlayers = maxPlayers, CustomProperties = Copy(customProperties) };
+            EngineHost.FrameStarted += RunNextFrame;
+            EngineHost.FrameStarted += Serialize;
+        }
+
+        // A room opened by a remote player (actor 1), its master, for JoinRandomRoom to find; the
+        // scene is the level that the master has loaded for the room, if any.
+        public static Room HostRoom(Hashtable customProperties, byte maxPlayers, string scene = null)
+        {
+            var room = new Room { Name = Guid.NewGuid().ToString(), MaxPlayers = maxPlayers, CustomProperties = Copy(customProperties), Scene = scene };
             room.PropertiesListedInLobby = room.CustomProperties.Keys.OfType<string>().ToArray();
             var host = new Player(room.NextActorNumber++);
             room.Players[host.ActorNumber] = host;
@@ -47,6 +57,25 @@ namespace Photon.Pun
         public static GameObject InstantiateAs(Player player, string prefabName, Vector3 position, Quaternion rotation)
         {
             return Spawn(player, prefabName, position, rotation);
+        }
+
+        // A remote player calls an RPC on a view, to all or to this client: it runs on this client's copy.
+        public static void RPC(int viewId, string methodName, params object[] parameters)
+        {
+            Views[viewId].Execute(methodName, parameters);
+        }
+
+        // A remote player streams the values of a view that it owns (room objects: the master); the
+        // view reads the last ones once, at the next send.
+        public static void Send(Player actor, int viewId, params object[] values)
+        {
+            received[viewId] = (actor, PhotonNetwork.Time, values);
+        }
+
+        // What this client last streamed for one of its views.
+        public static object[] Sent(int viewId)
+        {
+            return sent[viewId];
         }
 
         // The player leaves the current room; then the objects it created are destroyed and the ones
@@ -82,6 +111,9 @@ namespace Photon.Pun
             Views.Clear();
             viewCounters.Clear();
             nextFrame.Clear();
+            received.Clear();
+            sent.Clear();
+            nextSend = 0f;
             LocalPlayer = new Player(-1);
             CurrentRoom = null;
             Offline = false;
@@ -108,9 +140,30 @@ namespace Photon.Pun
 
         internal static void NextFrame(Action action)
         {
-            EngineHost.FrameStarted -= RunNextFrame;
-            EngineHost.FrameStarted += RunNextFrame;
             nextFrame.Add(action);
+        }
+
+        // PUN's send ticks, 10 a second in a room online: each view that is mine writes its
+        // observed components; each other view reads what its remote sent, if anything is new.
+        private static void Serialize()
+        {
+            if (CurrentRoom == null || Offline || UnityEngine.Time.time < nextSend) return;
+            nextSend = UnityEngine.Time.time + 0.1f;
+            foreach (var view in Views.Values.ToArray())
+            {
+                if (view == null) continue;
+                bool mine = view.IsMine;
+                var update = (sender: LocalPlayer, time: PhotonNetwork.Time, values: (object[])null);
+                if (!mine && !received.Remove(view.ViewID, out update)) continue;
+                var stream = new PhotonStream(mine, update.values);
+                var info = new PhotonMessageInfo(update.sender, update.time);
+                foreach (var observed in view.GetComponents<IPunObservable>())
+                {
+                    try { observed.OnPhotonSerializeView(stream, info); }
+                    catch (Exception e) { Log(e); }
+                }
+                if (mine) sent[view.ViewID] = stream.ToArray();
+            }
         }
 
         private static void RunNextFrame()
@@ -150,6 +203,9 @@ namespace Photon.Pun
             State = ClientState.Joined;
             viewCounters.Clear();
             Raise(c => c.OnJoinedRoom());
+            // As in PUN, a client that syncs scenes loads the level that the room's master loaded.
+            if (PhotonNetwork.AutomaticallySyncScene && room.Scene != null && room.Scene != EngineHost.ActiveScene)
+                UnityEngine.SceneManagement.SceneManager.LoadScene(room.Scene);
         }
 
         // Leaves the current room without callbacks: the networked objects are destroyed and the
@@ -166,6 +222,7 @@ namespace Photon.Pun
             }
             Views.Clear();
             viewCounters.Clear();
+            received.Clear();
             LocalPlayer.ActorNumber = -1;
             CurrentRoom = null;
             State = Connected ? ClientState.ConnectedToMasterServer : ClientState.PeerCreated;

@@ -25,6 +25,7 @@ namespace Photon.Realtime
         public int MasterClientId { get; internal set; }
 
         internal string[] PropertiesListedInLobby = new string[0];
+        internal string Scene;
         internal int NextActorNumber = 1;
     }
 

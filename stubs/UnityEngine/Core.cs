@@ -205,6 +205,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(routine);
     }
 
     public class YieldInstruction { }

@@ -47,11 +47,11 @@ namespace UnityEngine
             PendingScene = null;
             ActiveScene = name;
             Time.LevelLoaded();
-            int first = Roots.Count;
+            var before = Roots.ToArray();
             Building = true;
             try { Scenes[name](); }
             finally { Building = false; }
-            foreach (var root in Roots.Skip(first).ToArray())
+            foreach (var root in Roots.Except(before).ToArray())
             {
                 foreach (var c in root.GetComponentsInChildren<Component>(true)) Cloner.Deserialized(c);
                 if (!root._prefab && root.activeSelf) Activate(root);
@@ -272,11 +272,13 @@ namespace UnityEngine
 
         internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var co in Coroutines.Where(c => c.Owner == (object)owner).ToArray())
-            {
-                co.Done = true;
-                Coroutines.Remove(co);
-            }
+            foreach (var co in Coroutines.Where(c => c.Owner == (object)owner).ToArray()) StopCoroutine(co);
+        }
+
+        internal static void StopCoroutine(Coroutine co)
+        {
+            co.Done = true;
+            Coroutines.Remove(co);
         }
 
         static void Resume(Func<Coroutine, bool> ready)
