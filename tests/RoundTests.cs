@@ -290,7 +290,9 @@ public class RoundTests : GameTest
         Assert.Equal(3, m.Goals.Count);
         Assert.Equal(GameInfo.ServerState.STARTED, game.State);
         Assert.Contains("lblTimer: \"2:59\"", Run("show"));
-        Assert.Equal(new[] { "Host", "Cosmo1" }, Get<GUIManager>().TabPanel.Lines.Select(l => l.Player.text).Intersect(new[] { "Host", "Cosmo1" }));
+        var standings = Get<GUIManager>().TabPanel.Lines.Select(l => l.Player.text).ToArray();
+        Assert.Equal("Host", standings[0]);
+        Assert.Contains("Cosmo1", standings);
         Assert.Equal(3f, hosting.Player.transform.position.x, 3);
         Assert.Equal(4f, hosting.Player.transform.position.z, 3);
         Assert.Equal(new Vector3(1f, 2f, 3f), ball.NetData.TargetPosition);
