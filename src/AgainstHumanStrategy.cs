@@ -54,7 +54,7 @@ class AgainstHumanStrategy : DefensiveStrategy
         // overshoots less.
         float distanceLonggerThen1 = 1.9f;
 
-        if (Vector3.SignedAngle(SniperBall.transform.position - player.transform.position, meanPoint - player.transform.position, Vector3.up) < 10)
+        if (Mathf.Abs(Vector3.SignedAngle(SniperBall.transform.position - player.transform.position, meanPoint - player.transform.position, Vector3.up)) < 10)
         {
             distanceLonggerThen1 = -distanceLonggerThen1;
         }

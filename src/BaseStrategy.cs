@@ -31,9 +31,8 @@ abstract class BaseStrategy : IEnemyStrategy
         // A bomb about to explode makes the bot run away from it instead, unless it is protected.
         if (bomb != null && bomb.TimeToExplode < 1 && !player.PowerUp.IsProtected)
         {
-            // The ball-to-player direction is scaled and used as a world position, not added to
-            // the player's position.
-            target = (player.transform.position - ball.transform.position).normalized * 30;
+            // A point 30 units from the player, away from the bomb.
+            target = player.transform.position + (player.transform.position - ball.transform.position).normalized * 30;
         }
 
         Vector3 goTo = target - player.transform.position;
@@ -59,7 +58,7 @@ abstract class BaseStrategy : IEnemyStrategy
             enemy.FollowBall.Follower--;
         }
         enemy.FollowBall = ball;
-        enemy.FollowBall.Follower++;
+        if (ball != null) enemy.FollowBall.Follower++;
 
         // Within 0.5 units of the target the bot stops instead of jittering around it.
         if (MathSBR.DistanceSquared(player.transform.position, target) < 0.5f * 0.5f)
@@ -67,7 +66,8 @@ abstract class BaseStrategy : IEnemyStrategy
             goTo = Vector3.zero;
         }
 
-        Vector3 lookAt = (enemy.FollowBall.transform.position - enemy.transform.position);
+        // Without a ball the bot looks at its target.
+        Vector3 lookAt = ((ball != null ? ball.transform.position : target) - enemy.transform.position);
         //Look at Point here
         player.Input.RunX = goTo.x;
         player.Input.RunZ = goTo.z;
@@ -189,14 +189,14 @@ abstract class BaseStrategy : IEnemyStrategy
             return;
         }
 
-        // Runs to a point opposite the ball through the world origin, 45 units out.
-        if (MathSBR.DistanceSquared(nearBall.transform.position, player.transform.position) < (40 * 40))
-        {
-            goTo = nearBall.transform.position.normalized * -45;
-        }
-        else if (MathSBR.DistanceSquared(nearBall.transform.position, player.transform.position) < (7 * 7))
+        if (MathSBR.DistanceSquared(nearBall.transform.position, player.transform.position) < (7 * 7))
         {
             goTo = nearBall.transform.position;
+        }
+        // Runs to a point opposite the ball through the world origin, 45 units out.
+        else if (MathSBR.DistanceSquared(nearBall.transform.position, player.transform.position) < (40 * 40))
+        {
+            goTo = nearBall.transform.position.normalized * -45;
         }
         else
         {

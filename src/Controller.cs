@@ -101,18 +101,18 @@ public class Controller : MonoBehaviour
         Vector2 lookDistance = new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
         // Once set, JoystickHasLookAxis is never cleared here, which permanently disables turning
         // toward the walk direction.
-        if (Input.GetAxis("LookHorizontal") > 0 || Input.GetAxis("LookVertical") > 0)
+        if (Input.GetAxis("LookHorizontal") != 0 || Input.GetAxis("LookVertical") != 0)
         {
             lookDistance = new Vector2(Input.GetAxis("LookHorizontal"), Input.GetAxis("LookVertical")) * 3;
             JoystickHasLookAxis = true;
         }
 
-        if (Input.GetAxis("JoystickHorizontal") > 0 || Input.GetAxis("JoystickVertical") > 0)
+        if (Input.GetAxis("JoystickHorizontal") != 0 || Input.GetAxis("JoystickVertical") != 0)
         {
             LastUseJoystick = true;
         }
 
-        if (Input.GetAxis("KeyboardHorizontal") > 0 || Input.GetAxis("KeyboardVertical") > 0)
+        if (Input.GetAxis("KeyboardHorizontal") != 0 || Input.GetAxis("KeyboardVertical") != 0)
         {
             LastUseJoystick = false;
         }

@@ -375,7 +375,7 @@ public class GameManager : MonoBehaviourPunCallbacks {
 
             yield return new WaitForSeconds(4);
 
-            if (!iDied) {
+            if (iWon) {
                 GUIManager.ShowShortText(I18n.Fields["winner"]);
                 Analytics.CustomEvent("EndGame", new Dictionary<string, object>
                 {

@@ -68,9 +68,8 @@ public class Goal : MonoBehaviour
 
     internal void UpdatePlayerName()
     {
-        // Both labels hide unless the owner is playing and names are enabled. Player must be
-        // assigned before the first Update.
-        if (Player.PlayerInfo.State != PlayerInfo.PlayerStateCode.Play || !ShowPlayerName)
+        // Both labels hide unless the goal has a player who is playing and names are enabled.
+        if (Player == null || Player.PlayerInfo.State != PlayerInfo.PlayerStateCode.Play || !ShowPlayerName)
         {
             PlayerNameInstance.gameObject.SetActive(false);
             GoalNameInstance.gameObject.SetActive(false);

@@ -212,6 +212,7 @@ public class MenuManager : MonoBehaviour
                 if (!okMaster)
                 {
                     UIElements.MessagePanel.MessageText.text = I18n.Fields["conn_error"].Replace("&1", msg);
+                    PreviousPanel = CurrentPanel;
                     WaitActive(false);
                     Navigate(MenuPanel.MESSAGE);
                 }
@@ -222,6 +223,7 @@ public class MenuManager : MonoBehaviour
                         if (!okRoom)
                         {
                             UIElements.MessagePanel.MessageText.text = I18n.Fields["conn_error"].Replace("&1", msg2);
+                            PreviousPanel = CurrentPanel;
                             WaitActive(false);
                             Navigate(MenuPanel.MESSAGE);
                         }

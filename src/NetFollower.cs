@@ -41,6 +41,7 @@ class NetFollower : MonoBehaviour
         if (inputRun.magnitude > 3)
         {
             Player.transform.position = Goto;
+            inputRun = Vector3.zero;
         }
 
         // Nerf

@@ -44,7 +44,7 @@ public class NetworkConnectionManager : MonoBehaviourPunCallbacks {
     {
         // A new call replaces a pending callback without invoking it.
         _connectedToMaster = callback;
-        PhotonNetwork.NickName = "PlayerName";
+        PhotonNetwork.NickName = SaveGame.Instance.PlayerName;
         // Clients load whatever scene the master client loads.
         PhotonNetwork.AutomaticallySyncScene = true;
         PhotonNetwork.GameVersion = "v1";
@@ -124,15 +124,17 @@ public class NetworkConnectionManager : MonoBehaviourPunCallbacks {
         PhotonNetwork.CreateRoom(null, roomOptions);
     }
 
-    /// <summary>
-    /// The room callback is not invoked here and stays pending.
-    /// </summary>
     public override void OnCreateRoomFailed(short returnCode, string message)
     {
         base.OnCreateRoomFailed(returnCode, message);
         Debug.Log(message);
         base.OnCreateRoomFailed(returnCode, message);
         TriesToConnectToRoom = false;
+        if (_connectedToRoom != null)
+        {
+            _connectedToRoom(false, message);
+            _connectedToRoom = null;
+        }
     }
 
     public override void OnJoinedRoom()

@@ -40,12 +40,12 @@ class SniperStrategy : DefensiveStrategy
 
         if (player.Input.Kick)
         {
-            // Excludes the bot's own goal; LookGoal returns null if no other goal exists.
+            // Excludes the bot's own goal; with no other goal, it kicks straight ahead.
             KdTree<Goal> otherGoals = gameManager.Goals.FindAll(g => g != player.Goal);
 
             Goal lookTo = LookGoal(otherGoals, player.transform.position, player.transform.rotation);
 
-            Vector3 goal = lookTo.transform.position;
+            Vector3 goal = lookTo != null ? lookTo.transform.position : player.transform.position + player.transform.forward;
             // Up to two units of aim error on each horizontal axis.
             goal += (new Vector3(Random.Range(-2f, 2f), 0, Random.Range(-2f, 2f)));
 

@@ -322,6 +322,16 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void AFailedRoomCreationCallsBackWithItsCause()
+    {
+        string cause = null;
+        var net = Get<NetworkConnectionManager>();
+        net.ConnectToRoom(0, (ok, message) => cause = message);
+        net.OnCreateRoomFailed(32758, "Game full");
+        Assert.Equal("Game full", cause);
+    }
+
+    [Fact]
     public void EachLabelShowsTheTextOfItsId()
     {
         var labels = EngineHost.SceneObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<I18nTextTranslator>()).Where(t => t != null).ToList();

@@ -45,6 +45,14 @@ public class PlayTests : GameTest
         Near(Vector3.zero, me.Rigidbody.velocity);
     }
 
+    [Fact]
+    public void AGamepadStickPushedLeftTurnsThePlayerToItsWalk()
+    {
+        StartSinglePlayer();
+        Run("axis JoystickHorizontal -1", "axis Horizontal -1", "wait 0.2");
+        Toward(Get<Controller>().InputRotation * Vector3.left, new Vector3(Me.Input.LookX, 0f, Me.Input.LookZ));
+    }
+
     [Theory]
     [InlineData(50f, 1f)]
     [InlineData(20f, 0.8f)]
@@ -162,6 +170,16 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void WithoutABallABotRunsAndLooksToItsPoint()
+    {
+        StartSinglePlayer();
+        var bot = Bot(1);
+        new AgressiveStrategy().GoToPoint(bot, bot.transform.position + Vector3.right * 5f, null);
+        Toward(Vector3.right, Running(bot));
+        Toward(Vector3.right, new Vector3(bot.Input.LookX, 0f, bot.Input.LookZ));
+    }
+
+    [Fact]
     public void ASniperTurnsFromItsOwnGoalToKickAtAnother()
     {
         var m = StartSinglePlayer();
@@ -204,13 +222,13 @@ public class PlayTests : GameTest
     {
         var m = StartSinglePlayer("btnBomb");
         var bot = Bot(1);
-        var bomb = Balls(m, bot.transform.position + new Vector3(1f, 0f, 2f))[0];
+        var bomb = Balls(m, bot.transform.position + new Vector3(1f, 0f, 2f) * (way == 0 ? 5f : 1f))[0];
         bomb.GetComponent<Bomb>().TimeToExplode = fuse;
         if (shielded) bot.PowerUp.ActivatePowerUp(PowerUp.Type.Shield);
         IEnemyStrategy rule = strategy == "Agressive" ? new AgressiveStrategy() : new DefensiveStrategy();
         rule.Step(m, bot);
         var toBomb = bomb.transform.position - bot.transform.position;
-        // way 0: the defender of bomb mode runs to the far side of the arena
+        // way 0: the defender of bomb mode runs to the far side of the arena from a bomb past 7 units
         if (way == 0) Toward(bomb.transform.position.normalized * -45f - bot.transform.position, Running(bot));
         else Assert.True(Vector3.Dot(Running(bot).normalized, toBomb.normalized) * way > 0.5f);
     }

@@ -133,6 +133,28 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void AnotherPlayersWinIsNeitherShownNorSavedHere()
+    {
+        var m = StartOnline();
+        Run("enter GoalTrigger#5 Ball(Clone)", "wait 3.1");
+        foreach (var g in BotGoals(m).Skip(1)) Score(g);
+        Run("wait 4.1");
+        Assert.DoesNotContain("Winner!", Run("show"));
+        SaveGame.Reload();
+        Assert.Equal(0, SaveGame.Instance.BallWin);
+    }
+
+    [Fact]
+    public void AGoalWithoutAPlayerRunsItsFramesWithItsLabelsHidden()
+    {
+        StartSinglePlayer();
+        int labels = Active("PlayerName(Clone)");
+        UnityEngine.Object.Instantiate(Get<LevelGenerator>().GoalPrefab.gameObject).SetActive(true);
+        Run("wait 0.1");
+        Assert.Equal(labels, Active("PlayerName(Clone)"));
+    }
+
+    [Fact]
     public void OwnDeathSaysYouDiedAndFreesTheCameraWithNoAdForTheFullVersion()
     {
         var m = StartOnline();
