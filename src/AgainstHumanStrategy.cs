@@ -44,19 +44,19 @@ class AgainstHumanStrategy : DefensiveStrategy
             humanPlayer = gameManager.GameInfo.Players[0];
         }
 
-        Vector3 meanPoint = MenuManager.Game_Mode == GameManager.GameMode.BOMB ? humanPlayer.Player.transform.position : humanPlayer.Player.Goal.transform.position;
+        Vector3 aimPoint = MenuManager.Game_Mode == GameManager.GameMode.BOMB ? humanPlayer.Player.transform.position : humanPlayer.Player.Goal.transform.position;
 
-        Debug.DrawLine(player.transform.position + Vector3.up, meanPoint + Vector3.up);
+        Debug.DrawLine(player.transform.position + Vector3.up, aimPoint + Vector3.up);
 
         player.Input.Kick = false;
 
         // Distance added past the ball; negated when ball and target are nearly in line so the bot
         // overshoots less.
-        float distanceLonggerThen1 = 1.9f;
+        float distanceBeyondBall = 1.9f;
 
-        if (Mathf.Abs(Vector3.SignedAngle(SniperBall.transform.position - player.transform.position, meanPoint - player.transform.position, Vector3.up)) < 10)
+        if (Mathf.Abs(Vector3.SignedAngle(SniperBall.transform.position - player.transform.position, aimPoint - player.transform.position, Vector3.up)) < 10)
         {
-            distanceLonggerThen1 = -distanceLonggerThen1;
+            distanceBeyondBall = -distanceBeyondBall;
         }
       
         Vector3 targetInFrontOfBall = Vector3.zero;
@@ -69,7 +69,7 @@ class AgainstHumanStrategy : DefensiveStrategy
         {
             // Stands on the far side of the ball from the target, as far out as the bot currently
             // is plus the offset.
-            targetInFrontOfBall = SniperBall.transform.position + (SniperBall.transform.position - meanPoint).normalized * (Vector3.Distance(SniperBall.transform.position, player.transform.position) + distanceLonggerThen1);
+            targetInFrontOfBall = SniperBall.transform.position + (SniperBall.transform.position - aimPoint).normalized * (Vector3.Distance(SniperBall.transform.position, player.transform.position) + distanceBeyondBall);
         }
 
         GoToPoint(player, targetInFrontOfBall, SniperBall);
@@ -77,13 +77,13 @@ class AgainstHumanStrategy : DefensiveStrategy
         if (player.Input.Kick)
         {
             // Up to one unit of random aim error on each horizontal axis.
-            meanPoint += (new Vector3(Random.Range(-1f, 1), 0f, Random.Range(-1f, 1f)));
+            aimPoint += (new Vector3(Random.Range(-1f, 1), 0f, Random.Range(-1f, 1f)));
 
             // Rotate only Y
-            player.transform.rotation = Quaternion.AngleAxis(Vector3.SignedAngle(Vector3.forward, meanPoint - player.transform.position, Vector3.up), Vector3.up);
+            player.transform.rotation = Quaternion.AngleAxis(Vector3.SignedAngle(Vector3.forward, aimPoint - player.transform.position, Vector3.up), Vector3.up);
             // The look input carries the aim to the kick, which Player applies from it.
-            player.Input.LookX = meanPoint.x - player.transform.position.x;
-            player.Input.LookZ = meanPoint.z - player.transform.position.z;
+            player.Input.LookX = aimPoint.x - player.transform.position.x;
+            player.Input.LookZ = aimPoint.z - player.transform.position.z;
 
             // A kick ends the snipe: the countdown restarts and a new ball is chosen next time.
             CurrentSniperTime = Random.Range(0, SniperTime);

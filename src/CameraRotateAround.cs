@@ -19,13 +19,13 @@ public class CameraRotateAround : MonoBehaviour
 		// In FixedUpdate, Time.deltaTime is the fixed step, so Angle grows by Speed degrees per
 		// second. It is never wrapped, so it keeps growing.
 		Angle += Time.deltaTime * Speed;
-		Vector3 v = Target.transform.position + TargetOffset;
+		Vector3 center = Target.transform.position + TargetOffset;
 		// The orbit point sits Distance.x to the side of the target and Distance.y above it. With
 		// the defaults (20, 5), that is 20 units out and 5 up.
-		base.transform.position = v + Quaternion.AngleAxis(Angle, Vector3.up) * (Vector3.forward * Distance.x) + Vector3.up * Distance.y;
+		base.transform.position = center + Quaternion.AngleAxis(Angle, Vector3.up) * (Vector3.forward * Distance.x) + Vector3.up * Distance.y;
 		// Each LerpTarget axis pulls the camera toward the target. 0 keeps the orbit position and
 		// 1 snaps onto the target on that axis.
-		base.transform.position = new Vector3(Mathf.Lerp(base.transform.position.x, v.x, LerpTarget.x), Mathf.Lerp(base.transform.position.y, v.y, LerpTarget.y), Mathf.Lerp(base.transform.position.z, v.z, LerpTarget.z));
-		base.transform.LookAt(v);
+		base.transform.position = new Vector3(Mathf.Lerp(base.transform.position.x, center.x, LerpTarget.x), Mathf.Lerp(base.transform.position.y, center.y, LerpTarget.y), Mathf.Lerp(base.transform.position.z, center.z, LerpTarget.z));
+		base.transform.LookAt(center);
 	}
 }

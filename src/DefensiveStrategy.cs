@@ -8,7 +8,7 @@ class DefensiveStrategy : BaseStrategy
     protected float Border = 10f;
 
     public DefensiveStrategy() : base() {
-        // Border is set but not read by the shown code.
+        // Border is set but never read.
         Border = Random.Range(5f, 15f);
     }
 
@@ -38,28 +38,28 @@ class DefensiveStrategy : BaseStrategy
         }
 
         // Both vectors are relative to the own goal.
-        Vector3 Enemy = nearBall.transform.position - player.Goal.transform.position;
-        Vector3 Player = player.transform.position - player.Goal.transform.position;
+        Vector3 ballFromGoal = nearBall.transform.position - player.Goal.transform.position;
+        Vector3 playerFromGoal = player.transform.position - player.Goal.transform.position;
 
         Vector3 goTo = Vector3.zero;
 
         // Check if Balls are close
-        if (Enemy.magnitude > 20)
+        if (ballFromGoal.magnitude > 20)
         {
             // Ball more than 20 away: hold a third of the way from the goal towards it.
-            goTo = player.Goal.transform.position + (Enemy / 3);
+            goTo = player.Goal.transform.position + (ballFromGoal / 3);
             goTo.y = 0;
         }
-        else if (Player.magnitude < Enemy.magnitude)
+        else if (playerFromGoal.magnitude < ballFromGoal.magnitude)
         {
             // Bot nearer the goal than the ball: attack the ball.
             goTo = nearBall.transform.position;
         }
         // Check if BallOppositePlayer
-        else if(Mathf.Abs(Vector3.SignedAngle(Enemy, Player, Vector3.up)) < 20)
+        else if(Mathf.Abs(Vector3.SignedAngle(ballFromGoal, playerFromGoal, Vector3.up)) < 20)
         {
             // Ball roughly behind the bot as seen from the goal: side-step 3 units from the goal.
-            goTo = player.Goal.transform.position + Vector3.Cross(Vector3.up, Player).normalized * 3;
+            goTo = player.Goal.transform.position + Vector3.Cross(Vector3.up, playerFromGoal).normalized * 3;
         }
         else
         {

@@ -34,22 +34,22 @@ public class FlyController : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = false;
-		Vector3 vector = Vector3.zero;
-		Vector2 vector2 = Vector2.zero;
+		bool switchTarget = false;
+		Vector3 move = Vector3.zero;
+		Vector2 look = Vector2.zero;
 		// Input is read only while the cursor is locked, so menu clicks and mouse moves leave the
 		// camera alone.
 		if (Cursor.lockState == CursorLockMode.Locked)
 		{
-			flag = Input.GetButtonDown("Fire1");
-			vector = new Vector3(Input.GetAxis("Horizontal") + Input.GetAxis("JoystickHorizontal"), 0.0f, Input.GetAxis("Vertical") + Input.GetAxis("JoystickVertical"));
-			vector2 = new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
+			switchTarget = Input.GetButtonDown("Fire1");
+			move = new Vector3(Input.GetAxis("Horizontal") + Input.GetAxis("JoystickHorizontal"), 0.0f, Input.GetAxis("Vertical") + Input.GetAxis("JoystickVertical"));
+			look = new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
 		}
 		// Free flight is used when nobody is alive, or when X is held in DebugFilm.
-		bool flag2 = GameManager.PlayersAlive == 0 || (Input.GetKey(KeyCode.X) && GameManager.DebugFilm);
+		bool freeFlight = GameManager.PlayersAlive == 0 || (Input.GetKey(KeyCode.X) && GameManager.DebugFilm);
 		// Switches target on Fire1, or when the index is out of range or the watched player can't
 		// be watched.
-		if (!flag2 && (flag || GameManager.Players.Count <= WatchingPlayerId || !IsWatchable(WatchingPlayerId)))
+		if (!freeFlight && (switchTarget || GameManager.Players.Count <= WatchingPlayerId || !IsWatchable(WatchingPlayerId)))
 		{
 			WatchingPlayerId = (WatchingPlayerId + 1) % GameManager.Players.Count;
 			// Tries at most Players.Count steps. If none can be watched, it falls back to free
@@ -63,28 +63,28 @@ public class FlyController : MonoBehaviour
 			}
 			if (!IsWatchable(WatchingPlayerId))
 			{
-				flag2 = true;
+				freeFlight = true;
 			}
 		}
-		if (flag2)
+		if (freeFlight)
 		{
 			// Multiplying by the rotation makes the move relative to where the camera faces.
-			base.transform.position += base.transform.rotation * vector * FlySpeed * Time.deltaTime;
-			base.transform.rotation = Quaternion.Euler(base.transform.rotation.eulerAngles.x - vector2.y, base.transform.rotation.eulerAngles.y + vector2.x, base.transform.rotation.eulerAngles.z);
+			base.transform.position += base.transform.rotation * move * FlySpeed * Time.deltaTime;
+			base.transform.rotation = Quaternion.Euler(base.transform.rotation.eulerAngles.x - look.y, base.transform.rotation.eulerAngles.y + look.x, base.transform.rotation.eulerAngles.z);
 			// Resets zoom so that following resumes at the default distance of 10.
 			Zoom = 10f;
 		}
 		else
 		{
-			RotateAngle.x += vector2.x;
+			RotateAngle.x += look.x;
 			// C# % keeps the sign, so yaw stays between -360 and 360.
 			RotateAngle.x %= 360f;
-			RotateAngle.y -= vector2.y;
+			RotateAngle.y -= look.y;
 			// Pitch is clamped to 5..85 degrees, so the camera stays above the player and never
 			// looks straight down.
 			RotateAngle.y = Mathf.Clamp(RotateAngle.y, 5f, 85f);
-			Quaternion quaternion = Quaternion.AngleAxis(RotateAngle.x, Vector3.up);
-			Quaternion q = Quaternion.AngleAxis(RotateAngle.y, quaternion * Vector3.right);
+			Quaternion yaw = Quaternion.AngleAxis(RotateAngle.x, Vector3.up);
+			Quaternion pitch = Quaternion.AngleAxis(RotateAngle.y, yaw * Vector3.right);
 			// Eases the look point, over about 0.2 s, toward one unit above the player.
 			_lookTarget = Vector3.SmoothDamp(_lookTarget, GameManager.Players[WatchingPlayerId].transform.position + Vector3.up, ref _positionVelocity, 0.2f);
 			if (Input.GetKeyDown(KeyCode.I) && GameManager.DebugFilm)
@@ -97,7 +97,7 @@ public class FlyController : MonoBehaviour
 			}
 			// Three scroll notches change the distance by one unit.
 			Zoom += Input.mouseScrollDelta.y / 3f;
-			base.transform.position = _lookTarget - q * quaternion * Vector3.forward * Zoom;
+			base.transform.position = _lookTarget - pitch * yaw * Vector3.forward * Zoom;
 			base.transform.rotation = Quaternion.LookRotation(_lookTarget - base.transform.position, Vector3.up);
 		}
 		// The main camera copies this transform every frame.

@@ -10,17 +10,17 @@ public class I18nTextTranslator : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		Text component = GetComponent<Text>();
-		if (component != null)
+		Text label = GetComponent<Text>();
+		if (label != null)
 		{
 			// The id "ISOCode" shows the language code instead of a lookup.
 			if (TextId == "ISOCode")
 			{
-				component.text = I18n.GetLanguage();
+				label.text = I18n.GetLanguage();
 			}
 			else
 			{
-				component.text = I18n.Fields[TextId];
+				label.text = I18n.Fields[TextId];
 			}
 		}
 	}

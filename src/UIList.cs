@@ -47,10 +47,10 @@ public class UIList : MonoBehaviour
 		{
 			_list = new Dictionary<int, Entry>();
 		}
-		foreach (Entry value in _list.Values)
+		foreach (Entry entry in _list.Values)
 		{
 			// Destroy is deferred until the frame ends, but rows leave the dictionary now.
-			UnityEngine.Object.Destroy(value.listObject.gameObject);
+			UnityEngine.Object.Destroy(entry.listObject.gameObject);
 		}
 		_list.Clear();
 		RefreshList();
@@ -58,20 +58,20 @@ public class UIList : MonoBehaviour
 
 	protected void RefreshList()
 	{
-		int num = 0;
-		foreach (Entry value in _list.Values)
+		int row = 0;
+		foreach (Entry entry in _list.Values)
 		{
-			RectTransform component = value.listObject.GetComponent<RectTransform>();
-			component.offsetMin = new Vector2(10f, 0f);
-			component.offsetMax = new Vector2(10f, 100f);
+			RectTransform rect = entry.listObject.GetComponent<RectTransform>();
+			rect.offsetMin = new Vector2(10f, 0f);
+			rect.offsetMax = new Vector2(10f, 100f);
 			// Row n sits at y = -10 - 110n: rows are 100 tall with a 10 gap, so row 2 starts at
 			// -230.
-			component.anchoredPosition = Vector3.up * (-10f + (float)num * -110f);
-			component.anchorMin = new Vector2(0.02f, 1f);
-			component.anchorMax = new Vector2(0.98f, 1f);
-			num++;
+			rect.anchoredPosition = Vector3.up * (-10f + row * -110f);
+			rect.anchorMin = new Vector2(0.02f, 1f);
+			rect.anchorMax = new Vector2(0.98f, 1f);
+			row++;
 		}
 		// Content height is Count × 110, so 3 rows give 330.
-		transform.GetComponent<RectTransform>().sizeDelta = new Vector2(0f, (float)(_list.Count * 110));
+		transform.GetComponent<RectTransform>().sizeDelta = new Vector2(0f, _list.Count * 110);
 	}
 }

@@ -24,36 +24,36 @@ public class UISettings : UIPanel
 	{
 		MenuManager = FindObjectOfType<MenuManager>();
 		ResDropdown.ClearOptions();
-		int value = 0;
-		List<string> list = new List<string>();
+		int selected = 0;
+		List<string> options = new List<string>();
 		Resolutions.Clear();
-		string text = string.Empty;
+		string lastSize = string.Empty;
 		// Walks the list backwards and skips an entry whose size matches the one just seen. Only
 		// adjacent repeats are dropped.
-		for (int num = Screen.resolutions.Length - 1; num >= 0; num--)
+		for (int i = Screen.resolutions.Length - 1; i >= 0; i--)
 		{
-			string text2 = Screen.resolutions[num].width + " x " + Screen.resolutions[num].height;
-			if (text2 != text)
+			string size = Screen.resolutions[i].width + " x " + Screen.resolutions[i].height;
+			if (size != lastSize)
 			{
-				list.Add(Screen.resolutions[num].width + " x " + Screen.resolutions[num].height);
-				if (SaveGame.Instance.ScreenResolutionX == Screen.resolutions[num].width && SaveGame.Instance.ScreenResolutionY == Screen.resolutions[num].height)
+				options.Add(size);
+				if (SaveGame.Instance.ScreenResolutionX == Screen.resolutions[i].width && SaveGame.Instance.ScreenResolutionY == Screen.resolutions[i].height)
 				{
 					// The dropdown index of the saved size. If it isn't found, the first entry is
 					// chosen.
-					value = Resolutions.Count;
+					selected = Resolutions.Count;
 				}
 				// Resolutions stays parallel to the option list, so a dropdown index maps straight
 				// to a resolution.
-				Resolutions.Add(Screen.resolutions[num]);
+				Resolutions.Add(Screen.resolutions[i]);
 			}
-			text = text2;
+			lastSize = size;
 		}
 		// Setting isOn or value fires the change handlers when it differs. Resolutions must
 		// already be filled before ResDropdown.value is set.
 		FullscreenCheckbox.isOn = SaveGame.Instance.Fullscreen;
 		VolumeSlider.value = SaveGame.Instance.Volume;
-		ResDropdown.AddOptions(list);
-		ResDropdown.value = value;
+		ResDropdown.AddOptions(options);
+		ResDropdown.value = selected;
 		ResDropdown.RefreshShownValue();
 		// The window-size controls are desktop only.
 		FullscreenCheckbox.gameObject.SetActive(!Application.isMobilePlatform);
