@@ -74,8 +74,6 @@ public class Controller : MonoBehaviour
 
     private void Shoot()
     {
-        // pressed is always true, so kick == pressed is simply kick.
-        bool pressed = true;
         bool kick = false;
         if (!Crossplattform.isMobile)
         {
@@ -88,10 +86,10 @@ public class Controller : MonoBehaviour
 
         // Edge detection: Kick and Shot are true only on the step the button goes down, not while
         // it is held.
-        Player.Input.Kick = !KickLast && kick == pressed;
+        Player.Input.Kick = !KickLast && kick;
         KickLast = kick;
 
-        Player.Input.Shot = !ShotLast && shot == pressed;
+        Player.Input.Shot = !ShotLast && shot;
         ShotLast = shot;
     }
 
@@ -244,7 +242,6 @@ public class Controller : MonoBehaviour
 
     internal void ResetController()
     {
-        // identity times a rotation is that rotation.
-        InputRotation = Quaternion.identity * transform.rotation;
+        InputRotation = transform.rotation;
     }
 }

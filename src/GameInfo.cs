@@ -50,7 +50,7 @@ public class GameInfo : MonoBehaviourPun, IPunObservable
         {
             // The bot count ignores human players. With MIN_PLAYER 5 and Game_BotCount 2 this adds
             // four bots (ids 1 to 4). With Game_BotCount 8 it adds eight.
-            for (int i = 1; i <= Mathf.Max(MIN_PLAYER - 1, (int)MenuManager.Game_BotCount); i++)
+            for (int i = 1; i <= Mathf.Max(MIN_PLAYER - 1, MenuManager.Game_BotCount); i++)
             {
                 AddBot(i);
             }

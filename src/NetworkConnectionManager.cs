@@ -128,7 +128,6 @@ public class NetworkConnectionManager : MonoBehaviourPunCallbacks {
     {
         base.OnCreateRoomFailed(returnCode, message);
         Debug.Log(message);
-        base.OnCreateRoomFailed(returnCode, message);
         TriesToConnectToRoom = false;
         if (_connectedToRoom != null)
         {

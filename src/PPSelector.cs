@@ -12,7 +12,6 @@ public class PPSelector : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		PostProcessingBehaviour component = GetComponent<PostProcessingBehaviour>();
-		component.profile = (Application.isMobilePlatform ? MobileProfile : DesktopProfile);
+		GetComponent<PostProcessingBehaviour>().profile = Application.isMobilePlatform ? MobileProfile : DesktopProfile;
 	}
 }
