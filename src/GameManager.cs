@@ -292,7 +292,7 @@ public class GameManager : MonoBehaviourPunCallbacks {
         }
 
         // The master refills the room with a bot while there are at most 5 players.
-        if (PhotonNetwork.IsMasterClient && GameInfo.Players.Count <= 5) this.GameInfo.AddBot(this.GameInfo.Players.Count);
+        if (PhotonNetwork.IsMasterClient && GameInfo.Players.Count <= GameInfo.MIN_PLAYER) this.GameInfo.AddBot(this.GameInfo.Players.Count);
         this.GameInfo.FullNetUpdate();
         GUIManager.TabPanel.UpdateUI();
     }

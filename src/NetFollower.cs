@@ -38,7 +38,7 @@ class NetFollower : MonoBehaviour
         inputRun.y = 0;
 
         // A gap over 3 units snaps the position instead of running to it.
-        if (inputRun.magnitude > 3)
+        if (inputRun.magnitude > NetConstants.TeleportDistance)
         {
             Player.transform.position = Goto;
             inputRun = Vector3.zero;

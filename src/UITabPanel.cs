@@ -17,7 +17,7 @@ public class UITabPanel : MonoBehaviour
 	void Awake()
 	{
 		// Create line placeholders
-		Lines = new UILine[30];
+		Lines = new UILine[Globals.MAX_PLAYER];
 		// Only thirty lines exist, so players past the thirtieth in sorted order are never shown.
 		Lines[0] = FirstLine;
 		for (int i = 1; i < Lines.Length; i++)
