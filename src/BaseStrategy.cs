@@ -91,8 +91,8 @@ abstract class BaseStrategy : IEnemyStrategy
     }
 
     /// <summary>
-    /// With cache true, returns the previous result until FreezeTime has passed; the shown code
-    /// refreshes the timestamp on every lookup.
+    /// With cache true, returns the previous result until FreezeTime has passed; the timestamp is
+    /// refreshed on every lookup.
     /// </summary>
     public Ball NearestBall(KdTree<Ball> balls, Vector3 point, bool cache = true)
     {
